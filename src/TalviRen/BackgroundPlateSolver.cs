@@ -51,9 +51,6 @@ namespace TalviRen
         public double MatchedArcsecPerPixel { get; private set; }
         public double RotationAngleDegs { get; private set; }
 
-        /// <summary>
-        /// Plate is never assigned here, so it stays null after a solve.
-        /// </summary>
         public MatchLib.PlateListType Plate { get; private set; }
 
         public Exception Error { get; private set; }
@@ -165,6 +162,7 @@ namespace TalviRen
                 // On failure IsMatched is false and the remaining values hold whatever the library
                 // left in the plate.
                 MatchLib.PlateMatch(ref plate);
+                Plate = plate;
                 FoundMatch = plate.IsMatched;
                 NumMatchedStars = plate.NumMatched;
                 CenterRaRad2000 = plate.RARadCen;

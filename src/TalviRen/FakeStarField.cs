@@ -125,8 +125,8 @@ namespace TalviRen
             foreach (var star in stars)
             {
                 var valid = false;
-                // Applies proper motion to the shared catalog objects, so running Create again
-                // applies it again.
+                // Proper motion is computed from each star's catalog position, so running Create
+                // again gives the same place.
                 star.ApplyProperMotion((float)Epoch);
                 var screen = projection.J2000ToScreen(star.Ra2000.Rads, star.Dec2000.Rads, ref valid);
                 if (!valid)

@@ -75,6 +75,7 @@ namespace TalviRen
             }
             catch (Exception ex)
             {
+                ex = ex is TargetInvocationException && ex.InnerException != null ? ex.InnerException : ex;
                 Log("Exception executing '{0}': {1}", methodCall.MethodName, ex);
                 // The exception travels back in the return message, so the caller sees it as
                 // thrown by the call itself.

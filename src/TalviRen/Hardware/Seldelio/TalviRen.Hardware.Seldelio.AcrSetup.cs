@@ -2,8 +2,6 @@ using System.Net.Mail;
 using System.Net.Sockets;
 using TalviRen.ComWrappers;
 using TalviRen.Datastruct;
-using TalviRen.Extensions;
-using TalviRen.Utilities;
 
 namespace TalviRen.Hardware.Seldelio
 {

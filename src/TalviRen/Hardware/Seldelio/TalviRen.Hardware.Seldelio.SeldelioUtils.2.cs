@@ -4,7 +4,6 @@ using System.Net.Mail;
 using System.Net.Sockets;
 using TalviRen.ComWrappers;
 using TalviRen.Datastruct;
-using TalviRen.Extensions;
 
 namespace TalviRen.Hardware.Seldelio
 {

@@ -1,0 +1,11 @@
+using System;
+
+namespace TalviRen.UserControls
+{
+    /// <summary>
+    /// Event data for CommandEntered.
+    /// </summary>
+    public class CommandEnteredEventArgs : EventArgs
+    {
+    }
+}
