@@ -377,9 +377,8 @@ namespace TalviRen.Astro {
 				dms = dms.Substring( 1 );
 			}
 
-			// Split here has no option to drop empty entries, so a double space gives an empty
-			// part and double.Parse throws; "12d30m" also gives a trailing empty part.
-			string[] parts = dms.Split(':', ' ', '_', 'd', 'm', 'h');
+			// Empty parts are dropped, so a double space or the trailing "m" of "12d30m" is fine.
+			string[] parts = dms.Split(new[] { ':', ' ', '_', 'd', 'm', 'h' }, StringSplitOptions.RemoveEmptyEntries);
 			if ( parts.Length < 1 || parts.Length > 3 ) {
 				throw new FormatException( "Sexagesimal number must have 1, 2, or 3 components" );
 			}
@@ -404,10 +403,14 @@ namespace TalviRen.Astro {
 			}
 
 			string secsString = String.Format( "{0:00.0}", secs );
-			// Rounding to one decimal can print 60.0; it is shown as 59.9 instead of carrying into
-			// the minutes.
+			// Rounding to one decimal can print 60.0; that carries into the minutes and hours.
 			if ( secsString.StartsWith( "60" ) ) {
-				secsString = "59.9";
+				secsString = String.Format( "{0:00.0}", 0.0 );
+				mins++;
+				if ( mins == 60 ) {
+					mins = 0;
+					hours++;
+				}
 			}
 
 			return String.Format( "{0}{1:00}:{2:00}:{3}", signString, hours, mins, secsString );

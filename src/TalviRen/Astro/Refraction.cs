@@ -14,11 +14,11 @@ namespace TalviRen.Astro
         /// </summary>
         public static double RefractDeltaAlt(double altitudeDegs, double pressureMbar, double tempC)
         {
-            // Bennett's cotangent form in degrees; the 7.31/(alt + 4.4) term keeps it finite near
-            // the horizon but it diverges at alt = -4.4.
+            // Bennett's cotangent form, giving arcminutes; the 7.31/(alt + 4.4) term keeps it
+            // finite near the horizon but it diverges at alt = -4.4.
             double r = 1.0/System.Math.Tan(MathUtil.DegsToRads(altitudeDegs + 7.31/(altitudeDegs + 4.4)));
             // Small correction that uses r in arcminutes.
-            r = r - 0.06*System.Math.Sin(MathUtil.DegsToRads(14.7*(r/60.0) + 13.0));
+            r = r - 0.06*System.Math.Sin(MathUtil.DegsToRads(14.7*r + 13.0));
             // Scales from the reference 1010 mbar and 10 C (283 K); at 1010 mbar and 10 C the
             // factor is exactly 1.
             r *= (pressureMbar/1010.0)*(283.0/(273.0 + tempC));
