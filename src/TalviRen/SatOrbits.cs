@@ -16,7 +16,7 @@ namespace TalviRen
         private const double Xke = 0.0743669161;
         private const double Ck2 = 5.413080e-4;
         private const double Ck4 = 0.62098875e-6;
-        private const double A3ovk2 = -0.253881e-5 / Ck2;
+        private const double A3ovk2 = 0.253881e-5 / Ck2;
         private const double MinutesPerDay = 1440.0;
         private const double TwoPi = 2.0 * Math.PI;
 
