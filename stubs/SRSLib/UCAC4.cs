@@ -26,11 +26,17 @@ namespace SRSLib
 
         /// <summary>
         /// Fills buffer with the stars within radiusRads of (ra, dec) that are brighter than
-        /// magLimitMilli, up to max of them; n is set to the count.
+        /// magLimitMilli, up to max of them; n is set to the count, 0 when the folder holds no
+        /// star list.
         /// </summary>
         public static void MakeUC4Catalog(double ra, double dec, double radiusRads, int magLimitMilli, UC4Type[] buffer, ref int n, int max)
         {
             n = 0;
+            if (!System.IO.File.Exists(StarList.PathIn(UCAC4Dir)))
+            {
+                // No catalogue in the folder: no stars.
+                return;
+            }
             foreach (var star in StarList.Read(UCAC4Dir))
             {
                 if (n >= max || n >= buffer.Length)

@@ -245,7 +245,7 @@ namespace AltaNix.Controls
         /// <summary>
         /// Each wheel notch scales the plate scale by 1.1. The limits keep the field under 30
         /// degrees wide and the scale above 0.2 arcsec per pixel. The check comes before the step,
-        /// so one step can overshoot a limit.
+        /// so one step can overshoot a limit. The field is repainted at the new scale.
         /// </summary>
         private void UcVirtualEyepiece_MouseWheel(object sender, MouseEventArgs e)
         {
@@ -263,6 +263,7 @@ namespace AltaNix.Controls
                     StarField.ArcsecPerPixel /= 1.1;
                 }
             }
+            Invalidate();
         }
     }
 }

@@ -21,11 +21,12 @@ namespace TalviRen.Catalogs {
 		}
 
 		/// <summary>
-		/// The catalog ships beside the TalviRen assembly.
+		/// The catalog ships beside the TalviRen assembly (where it was loaded from, even when the
+		/// runtime runs a shadow copy).
 		/// </summary>
 		public string DefaultFilePath {
 			get {
-				var dir = Path.GetDirectoryName(typeof(BrightStarCatalog).Assembly.Location);
+				var dir = Path.GetDirectoryName(new System.Uri(typeof(BrightStarCatalog).Assembly.CodeBase).LocalPath);
 				return PathUtil.CombinePaths(dir, "Catalogs", "brightstars.txt");
 			}
 		}
