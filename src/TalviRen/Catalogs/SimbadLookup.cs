@@ -21,9 +21,9 @@ namespace TalviRen.Catalogs {
 			// coordinates and identifier were read.
 			SimbadLookupStatus status = new SimbadLookupStatus();
 
-			// The script holds quotes, spaces and newlines, so it must be escaped before going
-			// into the query string.
-			string url = "http://simbad.u-strasbg.fr/simbad/sim-script?script=" + Uri.EscapeUriString(simbadScript);
+			// The script holds quotes, spaces, newlines and perhaps '+', so it is escaped as query
+			// data before going into the query string.
+			string url = "http://simbad.u-strasbg.fr/simbad/sim-script?script=" + Uri.EscapeDataString(simbadScript);
 
 			status.RequestedUrl = url;
 
@@ -36,6 +36,7 @@ namespace TalviRen.Catalogs {
 				WebResponse response = req.GetResponse();
 
 				string reply = new StreamReader(response.GetResponseStream()).ReadToEnd();
+				status.RawResponse = reply;
 
 				ParseSimbadResponse(reply, status);
 
