@@ -33,14 +33,14 @@ namespace TalviRen.Catalogs {
 				// GetResponse throws rather than returning.
 				req.Timeout = 3000;
 
-				WebResponse response = req.GetResponse();
+				using (WebResponse response = req.GetResponse()) {
+					string reply = new StreamReader(response.GetResponseStream()).ReadToEnd();
+					status.RawResponse = reply;
 
-				string reply = new StreamReader(response.GetResponseStream()).ReadToEnd();
-				status.RawResponse = reply;
+					ParseSimbadResponse(reply, status);
 
-				ParseSimbadResponse(reply, status);
-
-				return status;
+					return status;
+				}
 			}
 		}
 
