@@ -5,12 +5,14 @@ namespace AltaNix.Forms
 {
 	public partial class CrashReportForm : Form
 	{
+		private bool _canContinueRunning = true;
+
 		public bool CanContinueRunning
 		{
-			// Visibility of the continue button is the only record of whether continuing is
-			// allowed.
-			get { return buttonContinueRunning.Visible; }
-			set { buttonContinueRunning.Visible = value; }
+			// Kept in a field as well, because the continue button's Visible reads false until
+			// the dialog is shown.
+			get { return _canContinueRunning; }
+			set { _canContinueRunning = value; buttonContinueRunning.Visible = value; }
 		}
 		public CrashReportForm(Exception ex)
 		{
