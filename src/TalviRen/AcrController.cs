@@ -384,11 +384,10 @@ namespace TalviRen
             SetParamInt(AcrParameter.SdoTransferDataType, (int)dataType);
             SetParamInt(AcrParameter.SdoTransferData, newValue);
 
-            // At most 8 extra values are written. The first one goes to SdoTransferData + 0, which
-            // overwrites newValue written just above.
+            // At most 8 extra values are written, after newValue.
             for (int i = 0; (i < additionalValues.Length) && i < 8; i++)
             {
-                SetParamInt(AcrParameter.SdoTransferData + i, additionalValues[i]);
+                SetParamInt(AcrParameter.SdoTransferData + 1 + i, additionalValues[i]);
             }
 
             // Set bit
@@ -406,8 +405,7 @@ namespace TalviRen
             int errorCode = GetParamInt(AcrParameter.EplOperationErrorCode);
             if (errorCode != 0)
             {
-                // The write path reuses the read path's error message text.
-                throw new Seldelio.SeldelioEplException("Error retrieving SDO value", errorCode);
+                throw new Seldelio.SeldelioEplException("Error setting SDO value", errorCode);
             }
         }
 
@@ -622,8 +620,7 @@ namespace TalviRen
         {
             double doubleValue = 0;
 
-            // Values of any type other than double or int leave doubleValue at 0. The REAL branch
-            // still unboxes value directly and throws for an int.
+            // Values of any type other than double or int leave doubleValue at 0.
             if (value is double) doubleValue = (double)value;
             else if (value is int) doubleValue = (int)value;
 
@@ -644,7 +641,7 @@ namespace TalviRen
             }
             else if (c3Type == C3DataType.REAL)
             {
-                var userVal = (double)value;
+                var userVal = doubleValue;
 
                 // check valid signed integer
                 if (userVal < -(1 << 23) || userVal >= (1 << 23))
@@ -677,9 +674,9 @@ namespace TalviRen
                     throw new ArgumentOutOfRangeException("F24 value must be between -1 and +1");
                 }
 
-                // The range (-1, 1) is mapped linearly to 0 to 0xFFFFFF before being shifted into
-                // the top 24 bits.
-                var shiftedValue = (int)(((doubleValue + 1) / 2) * 0xFFFFFF);
+                // The drive's two's-complement fraction, as GetCompax3Value decodes it: (-1, 1)
+                // maps to a signed 24-bit value that is shifted into the top 24 bits.
+                var shiftedValue = (int)(doubleValue / 2 * 0xFFFFFF);
 
                 shiftedValue <<= 8;
                 SetParamInt(AcrParameter.SdoTransferData2, shiftedValue);

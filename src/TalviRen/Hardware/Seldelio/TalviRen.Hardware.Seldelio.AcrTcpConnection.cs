@@ -182,8 +182,16 @@ namespace TalviRen.Hardware.Seldelio
             return binaryData;
         }
 
+        /// <summary>
+        /// Text saved by binary reads, followed by the bytes waiting on the socket, which are text
+        /// when no binary reply is outstanding.
+        /// </summary>
         public string ReadAvailableAscii()
         {
+            if ( IsConnected && _sock.Available > 0 )
+            {
+                _asciiBuffer.Append( Encoding.ASCII.GetString( Read( _sock.Available ) ) );
+            }
             string asciiString = _asciiBuffer.ToString();
             // Setting the length to 0 clears the buffer, so each piece of text is handed out only
             // once.

@@ -294,6 +294,7 @@ namespace TalviRen.Hardware.Seldelio
     /// _locker so that requests and replies from different threads do not interleave on the one
     /// connection.
     /// </summary>
+    [System.Runtime.InteropServices.ProgId("ComACRServer.Channel")]
     public class ComAcrServerAdapter : IComAcrServer_Channel, IComAcrServerChannelEvents
     {
         private AcrTcpConnection _acr;
@@ -301,6 +302,7 @@ namespace TalviRen.Hardware.Seldelio
         public ComAcrServerAdapter()
         {
             _acr = new AcrTcpConnection();
+            new System.Threading.Thread(DataWaitingMonitorThread) { IsBackground = true }.Start();
         }
 
         private object _locker = new object();
