@@ -64,7 +64,7 @@ namespace TalviRen.SafeComWrapper
             }
 
             var loadedPaths = new HashSet<string>(AppDomain.CurrentDomain.GetAssemblies()
-                .Where(a => !a.IsDynamic && a.Location != "").Select(a => Path.GetFullPath(a.Location)));
+                .Where(a => !a.IsDynamic && a.Location != "").Select(a => Path.GetFullPath(new Uri(a.CodeBase).LocalPath)));
             var candidates = new List<Assembly>();
             foreach (var file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
             {
