@@ -45,7 +45,6 @@ namespace ComDrivers
             {
                 throw new InvalidOperationException("Camera is not connected");
             }
-            IsExposureComplete = 0;
             IsExposureComplete = 1;
             var handler = CameraEvent;
             if (handler != null)
