@@ -223,6 +223,27 @@ namespace TalviRen.Tests
             Assert.Contains("PROG0", _server.ReceivedLines);
         }
 
+        [Fact]
+        public void MemoryReadsKeepTheirRepliesFromADataWaitingReader()
+        {
+            var received = new StringBuilder();
+            DataWaitingEventHandler handler = () => { lock (received) { received.Append(_acr.Read()); } };
+            _acr.DataWaiting += handler;
+            try
+            {
+                _server[AcrParameter.SdoTransferData + 1] = 0x6040;
+                for (int i = 0; i < 3000; ++i)
+                {
+                    Assert.Equal(0x6040, _acr.GetSdoResponseValues()[1]);
+                }
+            }
+            finally
+            {
+                _acr.DataWaiting -= handler;
+            }
+            Assert.Equal("", received.ToString());
+        }
+
         /// <summary>
         /// Writes get no reply; a read after them returns once the controller has handled them.
         /// </summary>

@@ -468,13 +468,16 @@ namespace TalviRen.Hardware.Seldelio
 
         /// <summary>
         /// The type and count are cast to a byte, so a count above 255 wraps, for example 256
-        /// becomes 0. This call does not take _locker.
+        /// becomes 0.
         /// </summary>
         public object[] GetACRMemory(int nType, int nAddress, int nCount)
         {
-            return _acr.PeekMemory((AcrTcpConnection.AcrType)(byte)nType,
-                                            (byte)nCount,
-                                            nAddress);
+            lock (_locker)
+            {
+                return _acr.PeekMemory((AcrTcpConnection.AcrType)(byte)nType,
+                                                (byte)nCount,
+                                                nAddress);
+            }
         }
 
         public void SetACRMemory(int nType, int nAddress, Object[] values)
