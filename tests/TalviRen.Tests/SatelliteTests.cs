@@ -64,6 +64,44 @@ namespace TalviRen.Tests
         }
 
         [Fact]
+        public void DeepSpacePositionsMatchAnIndependentSgp4()
+        {
+            // A GPS satellite (12-hour, not resonant), a geostationary one near the equator (24-hour
+            // resonance) and a Molniya (12-hour resonance), at their epochs and 5 and 30 days later.
+            // Expected geocentric km and topocentric RA/Dec from the same independent SGP4 and site.
+            var gps = new Satellite("NAVSTAR 53",
+                "1 28129U 03058A   06175.57071136 -.00000104  00000-0  10000-3 0   459",
+                "2 28129  54.7298 324.8098 0048506 266.2640  93.1663  2.00562768 18443");
+            var geo = new Satellite("AMC-4",
+                "1 25954U 99060A   04039.68057285 -.00000108  00000-0  00000-0 0  6847",
+                "2 25954   0.0004 243.8136 0001765  15.5294  22.7134  1.00271289 15615");
+            var molniya = new Satellite("MOLNIYA 2-14",
+                "1 08195U 75081A   06176.33215444  .00000099  00000-0  11873-3 0   813",
+                "2 08195  64.1586 279.0717 6877146 264.7651  20.2257  2.00491383225656");
+            AssertDeepPosition(gps, 0, 21707.46, -15318.62, 0.14, 317.00111, -8.95392);
+            AssertDeepPosition(gps, 5, 22904.92, -12944.46, 3848.81, 322.79112, 0.81377);
+            AssertDeepPosition(gps, 30, 18377.96, 3196.48, 19061.55, 2.48902, 48.43190);
+            AssertDeepPosition(geo, 0, 8827.16, -41223.01, 3.63, 284.50678, -5.43278);
+            AssertDeepPosition(geo, 5, 12330.13, -40314.40, 7.22, 289.42553, -5.42729);
+            AssertDeepPosition(geo, 30, 27953.44, -31560.80, 28.90, 313.93490, -5.39431);
+            AssertDeepPosition(molniya, 0, 2349.89, -14785.94, 0.02, 281.42363, -20.03223);
+            AssertDeepPosition(molniya, 5, 4905.74, -17468.73, 4686.41, 288.19495, 5.10820);
+            AssertDeepPosition(molniya, 30, 13224.25, -19429.06, 23117.38, 304.24684, 47.09426);
+        }
+
+        private static void AssertDeepPosition(Satellite sat, double days, double x, double y, double z, double raDegs, double decDegs)
+        {
+            Assert.True(sat.Tle.IsDeep);
+            sat.RefreshPosition(Sites.ZenbeTro, 100, sat.Tle.epoch + days);
+            Assert.InRange(sat.EarthToSatelliteVector.X, x - 1, x + 1);
+            Assert.InRange(sat.EarthToSatelliteVector.Y, y - 1, y + 1);
+            Assert.InRange(sat.EarthToSatelliteVector.Z, z - 1, z + 1);
+            const double arcsec3 = 3.0 / 3600.0;
+            Assert.InRange(sat.RaDec.Ra.Degs, raDegs - arcsec3, raDegs + arcsec3);
+            Assert.InRange(sat.RaDec.Dec.Degs, decDegs - arcsec3, decDegs + arcsec3);
+        }
+
+        [Fact]
         public void RatesAndEarthShadow()
         {
             var sat = new Satellite(Name, Line1, Line2);
