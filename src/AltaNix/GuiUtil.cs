@@ -29,12 +29,15 @@ namespace AltaNix
 		{
 			textBox.KeyDown += (sender, e) =>
 			{
-				// Any key other than Ctrl+A passes through untouched, since e.Handled is never set
-				// here.
+				// Any key other than Ctrl+A passes through untouched. Ctrl+A is marked handled, so the
+				// box's own key handling cannot undo the selection, and no beep sounds. Select(0, length)
+				// rather than SelectAll, which under Mono selects nothing when the caret is at the end
+				// of appended text.
 				if (e.Control && e.KeyCode == Keys.A)
 				{
 					if (sender != null)
-						((TextBox)sender).SelectAll();
+						((TextBox)sender).Select(0, ((TextBox)sender).TextLength);
+					e.SuppressKeyPress = true;
 				}
 			};
 		}

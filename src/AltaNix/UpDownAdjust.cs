@@ -114,8 +114,9 @@ namespace AltaNix
 				// the number goes off-screen and forces a scroll.
 				pos += nextValStr.Length - textToChange.Length;
 				// Keeps the caret the same distance from the end, so 9.5 -> 10.5 moves it right
-				// one place and afterFp text keeps its position.
-				tb.SelectionStart = pos;
+				// one place and afterFp text keeps its position; a number that loses more digits
+				// than the caret had before it (100 -> 0) leaves the caret at the start.
+				tb.SelectionStart = Math.Max(pos, 0);
 				// Marks the key handled only after a change, so other arrow-key behaviour still
 				// runs when nothing was parsed.
 				e.Handled = true;

@@ -137,6 +137,15 @@ namespace TalvaViknostics
             }
 
             Log("Port opened");
+            // The port is closed however the test ends, so Begin Test can be pressed again.
+            using (port)
+            {
+                RunTestOnPort(port);
+            }
+        }
+
+        private void RunTestOnPort(SerialPort port)
+        {
             Application.DoEvents();
 
             // CTS is sampled 10 times, about 100 ms, in each RTS state so the log shows whether

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using AltaNix;
 using AltaNix.Forms;
@@ -19,6 +20,9 @@ namespace TalviRen.Tests
         {
             control.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { args });
         }
+
+        [DllImport("libX11")]
+        private static extern int XSetInputFocus(IntPtr display, IntPtr window, int revertTo, IntPtr time);
 
         private static T Field<T>(object target, string name)
         {
@@ -145,6 +149,11 @@ namespace TalviRen.Tests
             Raise(box, "OnKeyDown", new KeyEventArgs(Keys.Up));
             Assert.Equal("10", box.Text);
             Assert.Equal(2, box.SelectionStart);
+            box.Text = "100";
+            box.SelectionStart = 1;
+            Raise(box, "OnKeyDown", new KeyEventArgs(Keys.Down));
+            Assert.Equal("0", box.Text);
+            Assert.Equal(4, changes);
 
             box.Text = "abc";
             box.SelectionStart = 1;
@@ -152,18 +161,33 @@ namespace TalviRen.Tests
             Raise(box, "OnKeyDown", ignored);
             Assert.Equal("abc", box.Text);
             Assert.False(ignored.Handled);
-            Assert.Equal(3, changes);
+            Assert.Equal(4, changes);
         }
 
         [Fact]
         public void CtrlASelectsAllAndScreenChecks()
         {
-            var box = new TextBox { Text = "select me" };
-            GuiUtil.TextboxCtrlASelectAll(box);
-            Raise(box, "OnKeyDown", new KeyEventArgs(Keys.Control | Keys.B));
-            Assert.Equal(0, box.SelectionLength);
-            Raise(box, "OnKeyDown", new KeyEventArgs(Keys.Control | Keys.A));
-            Assert.Equal(box.Text.Length, box.SelectionLength);
+            using (var form = new Form())
+            {
+                var box = new TextBox { Multiline = true };
+                form.Controls.Add(box);
+                GuiUtil.TextboxCtrlASelectAll(box);
+                form.Show();
+                box.AppendText("select me" + Environment.NewLine + "and me" + Environment.NewLine);
+                box.Focus();
+                // Without a window manager SendKeys finds no active window, so the X input focus is
+                // put on the form by hand.
+                var x11 = typeof(Form).Assembly.GetType("System.Windows.Forms.XplatUIX11");
+                XSetInputFocus((IntPtr)x11.GetField("DisplayHandle", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null), form.Handle, 2, IntPtr.Zero);
+                foreach (var caret in new[] { 3, box.TextLength })
+                {
+                    box.Select(caret, 0);
+                    SendKeys.SendWait("^b");
+                    Assert.Equal("", box.SelectedText);
+                    SendKeys.SendWait("^a");
+                    Assert.Equal(box.Text, box.SelectedText);
+                }
+            }
 
             var area = Screen.PrimaryScreen.WorkingArea;
             Assert.True(GuiUtil.IsOnScreen(area.X + 10, area.Y + 10));

@@ -144,7 +144,8 @@ namespace TalviRen.Tests
         }
 
         /// <summary>
-        /// Presses Begin Test, answering each message box in turn with the given results.
+        /// Presses Begin Test twice in one window, answering each message box in turn with the
+        /// given results.
         /// </summary>
         private static string RunTest(string portName, params DialogResult[] answers)
         {
@@ -164,6 +165,7 @@ namespace TalviRen.Tests
                 };
                 timer.Start();
                 ((Button)Field(form, "buttonBeginTest")).PerformClick();
+                ((Button)Field(form, "buttonBeginTest")).PerformClick();
                 timer.Stop();
                 Assert.Equal(answers.Length, answered);
                 return ((TextBox)Field(form, "textBoxLog")).Text;
@@ -180,7 +182,7 @@ namespace TalviRen.Tests
                 boards.Start();
                 try
                 {
-                    var log = RunTest(pair.B, DialogResult.OK, DialogResult.OK, DialogResult.Yes);
+                    var log = RunTest(pair.B, DialogResult.OK, DialogResult.OK, DialogResult.Yes, DialogResult.OK, DialogResult.Cancel);
                     Assert.True(log.Contains("Connecting to " + pair.B), log);
                     Assert.True(log.Contains("Port opened"), log);
                     Assert.True(log.Contains("CTS state: False"), log);
@@ -192,7 +194,9 @@ namespace TalviRen.Tests
                     Assert.True(log.Contains("Sending MTR_PMSLEW_RATE packet to FocusAndTemp: 3B 04 20 12 24 08 9E"), log);
                     Assert.True(log.Contains("Received bytes: 3B 03 12 20 24 A7"), log);
                     Assert.True(log.Contains("Is focuser moving response: Yes"), log);
-                    Assert.True(log.Contains("Test complete"), log);
+                    Assert.True(log.Contains("Not running focuser movement test"), log);
+                    Assert.Equal(2, log.Split(new[] { "Test complete" }, StringSplitOptions.None).Length - 1);
+                    Assert.False(log.Contains("Error"), log);
                 }
                 finally
                 {

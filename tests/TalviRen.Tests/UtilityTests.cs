@@ -316,22 +316,34 @@ namespace TalviRen.Tests
         [Fact]
         public void AutoFocusConfigIsWrittenOnlyWhenMarkedOverwritable()
         {
+            // Whatever file the user has is set aside and put back afterwards.
             var path = Paths.AutoFocusClientConfigFile;
+            var backup = path + ".test-backup-" + Guid.NewGuid().ToString("N");
             if (File.Exists(path))
             {
-                File.Delete(path);
+                File.Move(path, backup);
             }
-            AutoFocusConfigHelper.UpdateAutoFocusConfig("PWI3", 8080, "ignored.exe");
-            var lines = File.ReadAllLines(path);
-            Assert.Equal("# OK_TO_OVERWRITE", lines[0]);
-            Assert.Contains("ServerPort=8080", lines);
-            Assert.Contains("FocusServerType=PWI3", lines);
-            Assert.Contains(lines, l => l.StartsWith("FocusServerExe=") && !l.Contains("ignored.exe"));
+            try
+            {
+                AutoFocusConfigHelper.UpdateAutoFocusConfig("PWI3", 8080, "ignored.exe");
+                var lines = File.ReadAllLines(path);
+                Assert.Equal("# OK_TO_OVERWRITE", lines[0]);
+                Assert.Contains("ServerPort=8080", lines);
+                Assert.Contains("FocusServerType=PWI3", lines);
+                Assert.Contains(lines, l => l.StartsWith("FocusServerExe=") && !l.Contains("ignored.exe"));
 
-            File.WriteAllText(path, "# mine" + Environment.NewLine);
-            AutoFocusConfigHelper.UpdateAutoFocusConfig("PWI4", 9090, "x");
-            Assert.Equal("# mine" + Environment.NewLine, File.ReadAllText(path));
-            File.Delete(path);
+                File.WriteAllText(path, "# mine" + Environment.NewLine);
+                AutoFocusConfigHelper.UpdateAutoFocusConfig("PWI4", 9090, "x");
+                Assert.Equal("# mine" + Environment.NewLine, File.ReadAllText(path));
+            }
+            finally
+            {
+                File.Delete(path);
+                if (File.Exists(backup))
+                {
+                    File.Move(backup, path);
+                }
+            }
         }
 
         [Fact]
