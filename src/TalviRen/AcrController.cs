@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using TalviRen.ComWrappers;
 using TalviRen.Hardware.Seldelio;
 
@@ -978,9 +979,9 @@ namespace TalviRen
         // special meaning - see Compax3's MC/command reference.
         public void JogAbs(int axis, double position)
         {
-            // The position is formatted with the current culture, so a comma decimal separator may
-            // appear in the command.
-            string msg = string.Format("JOG ABS AXIS{0} ({1})", axis, position);
+            // The position is formatted with the invariant culture, so the controller always gets
+            // a decimal point.
+            string msg = string.Format(CultureInfo.InvariantCulture, "JOG ABS AXIS{0} ({1})", axis, position);
             WriteLine(msg);
         }
 

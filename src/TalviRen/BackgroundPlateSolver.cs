@@ -74,8 +74,8 @@ namespace TalviRen
             MatchLib.EnableTriangleMatch = true;
 
 
-            // Subscribes to a static event without unsubscribing, so the library holds this solver
-            // and its Log handler for the life of the process.
+            // The library's event is static; DoSolve unsubscribes when the solve ends, so the
+            // library does not hold this solver or pass it the log of later solves.
             MatchLib.MatchInProgress += Log;
         }
 
@@ -90,9 +90,8 @@ namespace TalviRen
 
         public void Abort()
         {
-            // Only a thread in the Running state is aborted; one blocked in a wait or sleep is
-            // left alone.
-            if (_solveThread != null && _solveThread.ThreadState == ThreadState.Running)
+            // Any live solve thread is aborted, also one blocked in I/O, a wait or a sleep.
+            if (_solveThread != null && _solveThread.IsAlive)
             {
                 Log("Aborting match");
                 _solveThread.Abort();
@@ -197,6 +196,7 @@ namespace TalviRen
                 // Runs on success, error and abort alike, so OnSolveFinished is always raised once
                 // per solve.
                 IsFinished = true;
+                MatchLib.MatchInProgress -= Log;
                 Log("Finished searching");
                 if (OnSolveFinished != null)
                     OnSolveFinished(this);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.IO;
 
@@ -133,8 +134,8 @@ namespace TalviRen
                         throw new FormatException("Wrong number of fields in line: " + line);
                     }
 
-                    var azimuthDegs = int.Parse(parts[0]);
-                    var altitudeDegs = double.Parse(parts[1]);
+                    var azimuthDegs = int.Parse(parts[0], CultureInfo.InvariantCulture);
+                    var altitudeDegs = double.Parse(parts[1], CultureInfo.InvariantCulture);
 
                     if (azimuthDegs < 0 || azimuthDegs >= NUM_HORIZON_SAMPLES)
                     {
@@ -153,6 +154,9 @@ namespace TalviRen
             {
                 this.CopyFromBackup();
 
+                // Listeners saw the cleared horizon, so they are told of the restored one.
+                this.OnHorizonUpdated();
+
                 throw;
             }
 
@@ -165,7 +169,7 @@ namespace TalviRen
             {
                 for (int i = 0; i < this._localHorizon.Length; i++)
                 {
-                    sw.WriteLine("{0},{1}".Fmt(i, this._localHorizon[i]));
+                    sw.WriteLine("{0},{1}".FormatInvariant(i, this._localHorizon[i]));
                 }
             }
         }

@@ -44,9 +44,8 @@ namespace TalviRen
         // If a file won't work unless its directory exists, this is a wrapper for just that case
         public static void EnsureDirectoryExistsForFile(string filePath)
         {
-            // For a bare file name the directory comes back empty, and CreateDirectory then
-            // throws.
-            var dirPath = Path.GetDirectoryName(filePath);
+            // The full path is taken first, so a bare file name gives the current directory.
+            var dirPath = Path.GetDirectoryName(Path.GetFullPath(filePath));
             EnsureDirectoryExists(dirPath);
         }
     }

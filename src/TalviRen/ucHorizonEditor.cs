@@ -165,6 +165,7 @@ namespace TalviRen
                     stringFormat.Alignment = StringAlignment.Far;
                     stringFormat.LineAlignment = StringAlignment.Center;
                     gfx.DrawString(altDegs.ToString(), Font, Brushes.Black, rect, stringFormat);
+                    stringFormat.Dispose();
 
                     altDegs += 10;
                 }
@@ -206,6 +207,7 @@ namespace TalviRen
                     }
 
                     gfx.DrawString(str, Font, Brushes.Black, rect, stringFormat);
+                    stringFormat.Dispose();
 
                     azDegs += 30;
                 }
@@ -229,10 +231,12 @@ namespace TalviRen
                 gfx.ResetTransform();
 
                 axisRect = new Rectangle(drawRect.Left, this.Height - 20, drawRect.Width, 20);
+                stringFormat2.Dispose();
                 stringFormat2 = new StringFormat();
                 stringFormat2.Alignment = StringAlignment.Center;
 
                 gfx.DrawString("Azimuth", labelFont, Brushes.Black, axisRect, stringFormat2);
+                stringFormat2.Dispose();
             }
 
             // hide the parts of the area that aren't on the actual horizon

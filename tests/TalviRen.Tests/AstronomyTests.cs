@@ -1,7 +1,9 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using TalviRen.Astro;
 using TalviRen.Catalogs;
@@ -194,12 +196,21 @@ namespace TalviRen.Tests
             Assert.Equal(12.5, horizon.GetAltitudeDegs(340));
 
             var path = Path.GetTempFileName();
-            horizon.Save(path);
-            Assert.Equal(360, File.ReadAllLines(path).Length);
-            var reopened = new LocalHorizon();
-            reopened.Open(path);
-            Assert.Equal(12.5, reopened.GetAltitudeDegs(340));
-            Assert.Equal(5.0, reopened.GetAltitudeDegs(11));
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                horizon.Save(path);
+                Assert.Equal(360, File.ReadAllLines(path).Length);
+                var reopened = new LocalHorizon();
+                reopened.Open(path);
+                Assert.Equal(12.5, reopened.GetAltitudeDegs(340));
+                Assert.Equal(5.0, reopened.GetAltitudeDegs(11));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
             File.Delete(path);
         }
 
@@ -208,6 +219,8 @@ namespace TalviRen.Tests
         {
             var horizon = new LocalHorizon();
             horizon.SetAltitudeDegs(100, 30);
+            double shown = 0;
+            horizon.HorizonUpdated += () => shown = horizon.GetAltitudeDegs(100);
             var path = Path.GetTempFileName();
             File.WriteAllLines(path, new[] { "5,10", "360,10" });
             Assert.Throws<FormatException>(() => horizon.Open(path));
@@ -216,6 +229,7 @@ namespace TalviRen.Tests
             File.WriteAllLines(path, new[] { "5;10" });
             Assert.Throws<FormatException>(() => horizon.Open(path));
             Assert.Equal(30.0, horizon.GetAltitudeDegs(100));
+            Assert.Equal(30.0, shown);
             Assert.Equal(0.0, horizon.GetAltitudeDegs(5));
             File.Delete(path);
         }

@@ -128,10 +128,15 @@ namespace TalviRen.Tests
             _acr.KillAllMotion();
             _acr.ClearAllKills();
             _acr.JogAbs(1, 1.5);
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            _acr.JogAbs(2, -0.25);
+            Thread.CurrentThread.CurrentCulture = culture;
             _acr.SyncJogCoordinates(0);
             WaitFor(() => _server.ReceivedLines.Contains("JOG RES AXIS0 (P12290/P12375)"));
             var lines = _server.ReceivedLines;
             Assert.Contains("JOG ABS AXIS1 (1.5)", lines);
+            Assert.Contains("JOG ABS AXIS2 (-0.25)", lines);
             int kill = lines.LastIndexOf("\x18");
             Assert.True(kill >= 0 && lines.LastIndexOf("\x19") > kill);
         }
@@ -271,6 +276,43 @@ namespace TalviRen.Tests
             var acr = new AcrController();
             Assert.Throws<TimeoutException>(() => acr.Connect("127.0.0.1"));
             Assert.True(acr.IsOffline);
+        }
+
+        [Fact]
+        public void AReadFailsWhenTheControllerClosesTheConnection()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, AcrServer.Port);
+            listener.Start();
+            var closer = new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        // Takes the request, then closes without a reply.
+                        var socket = listener.AcceptSocket();
+                        socket.Receive(new byte[256]);
+                        socket.Close();
+                    }
+                }
+                catch (Exception)
+                {
+                    // The listener was stopped.
+                }
+            }) { IsBackground = true };
+            closer.Start();
+            try
+            {
+                var acr = new AcrController();
+                acr.Connect("127.0.0.1");
+                var read = System.Threading.Tasks.Task.Run(() => acr.GetParamInt(24600));
+                Assert.True(((IAsyncResult)read).AsyncWaitHandle.WaitOne(5000), "the read hangs");
+                Assert.IsType<System.Net.Sockets.SocketException>(read.Exception.InnerException);
+            }
+            finally
+            {
+                listener.Stop();
+            }
         }
     }
 

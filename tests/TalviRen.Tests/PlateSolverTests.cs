@@ -188,7 +188,8 @@ namespace TalviRen.Tests
         public void ImagesWithoutStarsOrWithoutASolutionFindNoMatch()
         {
             WriteCatalog();
-            var empty = Solve(WriteFits(false, true), new List<string>());
+            var emptyLog = new List<string>();
+            var empty = Solve(WriteFits(false, true), emptyLog);
             Assert.Null(empty.Error);
             Assert.Equal(0, empty.NumExtractedStars);
             Assert.False(empty.FoundMatch);
@@ -197,6 +198,8 @@ namespace TalviRen.Tests
             Assert.Null(noWcs.Error);
             Assert.Equal(6, noWcs.NumExtractedStars);
             Assert.False(noWcs.FoundMatch);
+            // The finished solver hears nothing of the later solve.
+            Assert.DoesNotContain("Extracted 6 stars", emptyLog);
 
             var missing = Solve(Path.Combine(_workDir, "missing.fits"), new List<string>());
             Assert.IsType<FileNotFoundException>(missing.Error);

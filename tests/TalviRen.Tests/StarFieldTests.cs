@@ -164,9 +164,22 @@ namespace TalviRen.Tests
                 }
 
                 double scale = eyepiece.StarField.ArcsecPerPixel;
+                int paints = 0;
+                eyepiece.Paint += (s, e) => paints++;
                 typeof(Control).GetMethod("OnMouseWheel", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
                     .Invoke(eyepiece, new object[] { new MouseEventArgs(MouseButtons.None, 0, 10, 10, 120) });
                 Assert.Equal(scale * 1.1, eyepiece.StarField.ArcsecPerPixel, 9);
+                Application.DoEvents();
+                Assert.True(paints > 0);
+
+                // Sirius (-1.44) is brighter than magnitude zero and is drawn at full white.
+                eyepiece.StarField.CenterRaRadsJ2000 = MathUtil.DegsToRads(101.287155);
+                eyepiece.StarField.CenterDecRadsJ2000 = MathUtil.DegsToRads(-16.716116);
+                using (var bitmap = new Bitmap(eyepiece.Width, eyepiece.Height))
+                {
+                    eyepiece.DrawToBitmap(bitmap, new Rectangle(0, 0, eyepiece.Width, eyepiece.Height));
+                    Assert.Equal(Color.White.ToArgb(), bitmap.GetPixel(eyepiece.ClientSize.Width / 2 + 3, eyepiece.ClientSize.Height / 2 + 3).ToArgb());
+                }
 
                 var second = new VirtualEyepieceForm();
                 second.Show();

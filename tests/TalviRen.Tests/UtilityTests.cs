@@ -93,6 +93,7 @@ namespace TalviRen.Tests
             Assert.Equal(Path.Combine(Path.Combine(Path.Combine(root, "a"), "b"), "c.txt"), file);
             PathUtil.EnsureDirectoryExistsForFile(file);
             Assert.True(Directory.Exists(Path.Combine(root, "a", "b")));
+            PathUtil.EnsureDirectoryExistsForFile("c.txt");
             Assert.Equal("a_b", PathUtil.CreateValidFilename("a/b", "_"));
             Assert.Equal("ab", StringUtil.ToSafeFilenameString("a/b", ""));
             Directory.Delete(root, true);

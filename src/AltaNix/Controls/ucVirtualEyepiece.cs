@@ -152,9 +152,10 @@ namespace AltaNix.Controls
                 // Brighter stars are larger: a Mag of 5000 (magnitude 5.0) gives a radius of (20 -
                 // 5) / 3 = 5 px.
                 float radii = (float)(((20.0 - fakeStar.Mag / 1000.0) / 3.0));
-                // Brightness falls linearly to 0 at a Mag of 20000 and is clamped at 0 beyond it.
-                // A Mag of 5000 gives 255 - 63.75, which truncates to 191.
-                int brightness = (int)(Math.Max(0, (255.0 - 255.0 * (fakeStar.Mag / 20000.0))));
+                // Brightness falls linearly to 0 at a Mag of 20000 and is clamped to 0 to 255, so
+                // stars brighter than magnitude zero are full white. A Mag of 5000 gives 255 -
+                // 63.75, which truncates to 191.
+                int brightness = (int)(Math.Min(255, Math.Max(0, (255.0 - 255.0 * (fakeStar.Mag / 20000.0)))));
 
                 // For a disk, the diameter in arcsec is encoded as -10000 - Mag. With Mag -10600
                 // and 2 arcsec per pixel, the disk is 600 arcsec wide with a 150 px radius.

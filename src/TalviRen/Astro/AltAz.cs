@@ -95,8 +95,8 @@ namespace TalviRen.Astro {
 			Angle azDiff = (other.Az - Az);
 
 			// The square root argument can go just above 1 through rounding for nearly opposite
-			// points, which would make Asin return NaN.
-			return 2.0 * Angle.Asin(Math.Sqrt(Math.Pow(Angle.Sin(altDiff / 2.0), 2.0) + Angle.Cos(Alt) * Angle.Cos(other.Alt) * Math.Pow(Angle.Sin(azDiff / 2.0), 2.0)));
+			// points, so it is clamped at 1 to keep Asin from returning NaN.
+			return 2.0 * Angle.Asin(Math.Min(1.0, Math.Sqrt(Math.Pow(Angle.Sin(altDiff / 2.0), 2.0) + Angle.Cos(Alt) * Angle.Cos(other.Alt) * Math.Pow(Angle.Sin(azDiff / 2.0), 2.0))));
 		}
 	}
 }

@@ -104,13 +104,13 @@ namespace TalviRen.Astro
 
         /// <summary>
         /// This instance's Ra and Dec are read as J2000 even if Equinox says otherwise; the result
-        /// is again labelled 2000.0, not jd.
+        /// is labelled with the epoch of jd in Julian years.
         /// </summary>
         public RaDec J2000ToJD(double jd)
         {
             double raRads, decRads;
             ACT.FromJ2000ToJD(jd, Ra.Rads, Dec.Rads, out raRads, out decRads);
-            return FromRads(raRads, decRads);
+            return new RaDec(Angle.FromRads(raRads), Angle.FromRads(decRads), 2000.0 + (jd - 2451545.0) / 365.25);
         }
     }
 }

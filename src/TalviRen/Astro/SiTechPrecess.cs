@@ -143,26 +143,25 @@ namespace TalviRen.Astro
         private static double[] POm = new double[] { 125.0445222, -1934.1362608,  0.00207833,  0.000002220000000 };
 
         /// <summary>
-        /// Mean longitude of the moon, from TTop reference
-        /// 1996 Almanac, p. B18.
+        /// Mean anomaly of the sun, from TTop reference
+        /// 1996 Almanac, p. B18; the series below uses it as Lm.
         /// </summary>
         private static double[] PMMoon = new double[] { 357.5277233,  35999.05034,   -0.0001603,  -0.00000333 };
 
         /// <summary>
-        /// Mean longitude of the sun, from TTop reference
-        /// 1996 Almanac, p. B18.
+        /// Mean anomaly of the moon; the series below uses it as Ls.
         /// </summary>
-        private static double[] PMSun = new double[] { 357.5277233,  35999.05034,   -0.0001603,  -0.00000333 };
+        private static double[] PMSun = new double[] { 134.9629814,  477198.8673981, 0.0086972,  0.0000177778 };
 
         /// <summary>
         /// F = L - Omega; L = mean longitude of the moon
         /// </summary>
-        private static double[] PF = new double[] { 357.5277233,  35999.05034,   -0.0001603,  -0.00000333 };
+        private static double[] PF = new double[] { 93.2719103,  483202.0175381,  -0.0036825,  0.0000030556 };
 
         /// <summary>
         /// Mean elongation of the moon.
         /// </summary>
-        private static double[] PD = new double[] { 357.5277233,  35999.05034,   -0.0001603,  -0.00000333 };
+        private static double[] PD = new double[] { 297.8503631,  445267.1114800,  -0.0019142,  0.0000052778 };
 
         // coordinate pair
         internal class Coordinates

@@ -121,6 +121,8 @@ namespace TalviRen.Serial
                         serialPorts[serialPortInfo.Name] = serialPortInfo;
                     }
                 } // Loop through device Info
+
+                PInvoke.SetupDiDestroyDeviceInfoList(hardwareDeviceInfoSet);
             } // Loop through Arg Lists
 
 

@@ -94,10 +94,19 @@ namespace TalviRen.ServiceThreads
                 System.Diagnostics.Trace.WriteLine("ThreadLoop " + DateTime.Now.ToString());
 
                 // COM Port Descriptions (FriendlyName)
-                Dictionary<string, string> portDescriptions = GetDescriptions();
+                Dictionary<string, string> portDescriptions;
+                try
+                {
+                    portDescriptions = GetDescriptions();
+                }
+                catch (Exception)
+                {
+                    // A failed WMI query publishes nothing new for this round.
+                    portDescriptions = null;
+                }
                 lock (_locker)
                 {
-                    _descriptionResult = portDescriptions;
+                    if (portDescriptions != null) _descriptionResult = portDescriptions;
                 }                
                 if(StopRequested) break;
 
@@ -162,7 +171,7 @@ namespace TalviRen.ServiceThreads
                 foreach (ManagementObject port in searcher.Get())
                 {
                     string deviceId = port["DeviceID"].ToString();
-                    string description = port["Description"].ToString();
+                    string description = Convert.ToString(port["Description"]);
                     names[deviceId] = description;
                 }
             }

@@ -103,10 +103,7 @@ namespace TalviRen.Hardware.Seldelio
             {
                 try
                 {
-                    if ( _sock.Connected )
-                    {
-                        _sock.Close();
-                    }
+                    _sock.Close();
                 }
                 finally
                 {
@@ -125,9 +122,14 @@ namespace TalviRen.Hardware.Seldelio
             // Keep reading until we've got all of the bytes we want
             while ( bytesRead < numBytes )
             {
-                // Receive returns 0 when the peer closes the connection, so this loop would spin
-                // without ever reaching numBytes.
-                bytesRead += _sock.Receive( packet, bytesRead, packet.Length - bytesRead, SocketFlags.None );
+                // Receive returns 0 when the peer has closed the connection; the rest can then
+                // never arrive.
+                Int32 received = _sock.Receive( packet, bytesRead, packet.Length - bytesRead, SocketFlags.None );
+                if ( received == 0 )
+                {
+                    throw new SocketException( (int)SocketError.ConnectionReset );
+                }
+                bytesRead += received;
             }
 
             return packet;
