@@ -69,7 +69,7 @@ namespace AltaNix
 				{
 					// Parses with the current culture, so a locale that uses a comma as decimal
 					// separator may reject "1.5" and leave the key unhandled.
-					dnum = double.Parse(num.ToString());
+					dnum = double.Parse(num);
 				}
 				catch
 				{
@@ -85,10 +85,10 @@ namespace AltaNix
 				// The digit left of the caret sets the step: nudging it and diffing gives its
 				// place value. Caret after "2" in "12.5" gives 13.5 - 12.5 = 1; after "5" gives
 				// 0.1.
-				var thingie = textToChange[pos - 1];
-				if (thingie >= '0' && thingie <= '8')
-					newNum[pos - 1] = (char)(thingie + 1); // increment
-				else if (thingie == '9')
+				var digitBeforeCaret = textToChange[pos - 1];
+				if (digitBeforeCaret >= '0' && digitBeforeCaret <= '8')
+					newNum[pos - 1] = (char)(digitBeforeCaret + 1); // increment
+				else if (digitBeforeCaret == '9')
 					newNum[pos - 1] = '8';
 				else
 					return; // bad text

@@ -151,7 +151,7 @@ namespace AltaNix.Controls
             {
                 // Brighter stars are larger: a Mag of 5000 (magnitude 5.0) gives a radius of (20 -
                 // 5) / 3 = 5 px.
-                float radii = (float)(((20.0 - fakeStar.Mag / 1000.0) / 3.0));
+                float radius = (float)(((20.0 - fakeStar.Mag / 1000.0) / 3.0));
                 // Brightness falls linearly to 0 at a Mag of 20000 and is clamped to 0 to 255, so
                 // stars brighter than magnitude zero are full white. A Mag of 5000 gives 255 -
                 // 63.75, which truncates to 191.
@@ -162,21 +162,21 @@ namespace AltaNix.Controls
                 if (fakeStar.Mag <= -10000)
                 {
                     double diskDiameterArcsecs = -10000 - fakeStar.Mag;
-                    radii = (float)(diskDiameterArcsecs / StarField.ArcsecPerPixel / 2.0);
-                    brightness = (int)255;
+                    radius = (float)(diskDiameterArcsecs / StarField.ArcsecPerPixel / 2.0);
+                    brightness = 255;
                 }
 
                 using (Brush brush = new SolidBrush(Color.FromArgb(brightness, brightness, brightness)))
                 {
-                    g.FillEllipse(brush, (float)(fakeStar.X - radii), (float)(fakeStar.Y - radii), 2 * radii, 2 * radii);
+                    g.FillEllipse(brush, (float)(fakeStar.X - radius), (float)(fakeStar.Y - radius), 2 * radius, 2 * radius);
                 }
 
                 // Only Mag values below 10000 are labelled, so stars fainter than magnitude 10
                 // draw no text.
                 if (ShowMagnitudes && fakeStar.Mag < 10000)
                 {
-                    double h = fakeStar.Mag / 1000.0;
-                    g.DrawString(h.ToString("0.0"), Font, Brushes.White, (float)(fakeStar.X + radii), (float)fakeStar.Y);
+                    double magnitude = fakeStar.Mag / 1000.0;
+                    g.DrawString(magnitude.ToString("0.0"), Font, Brushes.White, (float)(fakeStar.X + radius), (float)fakeStar.Y);
                 }
             }
 
