@@ -510,9 +510,9 @@ namespace TalviRen
                 {
                     // Four bytes per word, high byte first. Byte 5 comes from response[2], bits 16
                     // to 23.
-                    int index0 = 1 + index / 4;
-                    int index2 = 8 * (3 - (index % 4));
-                    byte chr = (byte)(response[index0] >> index2);
+                    int wordIndex = 1 + index / 4;
+                    int bitShift = 8 * (3 - (index % 4));
+                    byte chr = (byte)(response[wordIndex] >> bitShift);
 
                     if (c3Datatype == 0x00)
                     {
@@ -967,10 +967,10 @@ namespace TalviRen
         // Generate the coordinates for the axis's current physical position and synchronize to that physical position.
         public void SyncJogCoordinates(int axis)
         {
-            int paramNumber = AcrParameter.ActualPosition(axis);
-            int paramNumber2 = AcrParameter.PositionScaleFactor(axis);
+            int actualPositionParam = AcrParameter.ActualPosition(axis);
+            int scaleFactorParam = AcrParameter.PositionScaleFactor(axis);
             // Position is sent as actual ticks over the scale factor, by parameter reference.
-            string msg = string.Format("JOG RES AXIS{0} (P{1}/P{2})", axis, paramNumber, paramNumber2);
+            string msg = string.Format("JOG RES AXIS{0} (P{1}/P{2})", axis, actualPositionParam, scaleFactorParam);
             WriteLine(msg);
         }
 

@@ -78,22 +78,22 @@ namespace TalviRen.Serial
                     {
 
                         #region Hardware ID and Friendly name
-                        int sizeDummy = 1024;
-                        StringBuilder hardwareIdEmpty = new StringBuilder(sizeDummy);
+                        int hardwareIdFullSize = 1024;
+                        StringBuilder hardwareIdFull = new StringBuilder(hardwareIdFullSize);
 
-                        int hardwareIdSize;
+                        int hardwareIdFullRequiredSize;
                         // The instance ID keeps the instance-specific suffix, as in the example
                         // below.
-                        bool dummy = PInvoke.SetupDiGetDeviceInstanceId(hardwareDeviceInfoSet, ref deviceInfoData, hardwareIdEmpty, sizeDummy, out hardwareIdSize);
+                        PInvoke.SetupDiGetDeviceInstanceId(hardwareDeviceInfoSet, ref deviceInfoData, hardwareIdFull, hardwareIdFullSize, out hardwareIdFullRequiredSize);
 
-                        serialPortInfo.HardwareIdFull = hardwareIdEmpty.ToString();
-                        serialPortInfo.HardwareIdFullRequiredSizeBytes = (uint)hardwareIdSize;
+                        serialPortInfo.HardwareIdFull = hardwareIdFull.ToString();
+                        serialPortInfo.HardwareIdFullRequiredSizeBytes = (uint)hardwareIdFullRequiredSize;
 
                         // Also interrogate via a different method that will take out the virtual instance stuff:- USB\VID_0403&PID_6001&MI_03\&26829888&0&0009
                         uint prop;
                         uint hardwareIdFallbackSizeBytes = 1024;
                         StringBuilder hardwareIdFallback = new StringBuilder((int)hardwareIdFallbackSizeBytes);
-                        bool success2 = PInvoke.SetupDiGetDeviceRegistryProperty(hardwareDeviceInfoSet, ref deviceInfoData, PInvoke.SPDRP_HARDWAREID, out prop, hardwareIdFallback, hardwareIdFallbackSizeBytes, out hardwareIdFallbackSizeBytes);
+                        PInvoke.SetupDiGetDeviceRegistryProperty(hardwareDeviceInfoSet, ref deviceInfoData, PInvoke.SPDRP_HARDWAREID, out prop, hardwareIdFallback, hardwareIdFallbackSizeBytes, out hardwareIdFallbackSizeBytes);
                         serialPortInfo.HardwareIdFallback = hardwareIdFallback.ToString();
                         serialPortInfo.HardwareIdFallbackRequiredSizeBytes = hardwareIdFallbackSizeBytes;
 
@@ -104,15 +104,15 @@ namespace TalviRen.Serial
 
                         #region friendly name
 
-                        uint friendlyName = 1024;
-                        StringBuilder buf4 = new StringBuilder((int)friendlyName);
-                        uint RequiredSize5;
-                        bool success4 = PInvoke.SetupDiGetDeviceRegistryProperty(hardwareDeviceInfoSet, ref deviceInfoData, 0, out prop, buf4, friendlyName, out RequiredSize5);
+                        uint friendlyNameSizeBytes = 1024;
+                        StringBuilder friendlyName = new StringBuilder((int)friendlyNameSizeBytes);
+                        uint friendlyNameRequiredSizeBytes;
+                        bool hasFriendlyName = PInvoke.SetupDiGetDeviceRegistryProperty(hardwareDeviceInfoSet, ref deviceInfoData, 0, out prop, friendlyName, friendlyNameSizeBytes, out friendlyNameRequiredSizeBytes);
                         // HasFriendlyName mirrors the call's result. When it is false,
                         // FriendlyName may be empty.
-                        serialPortInfo.HasFriendlyName = success4;
-                        serialPortInfo.FriendlyName = buf4.ToString();
-                        serialPortInfo.FriendlyNameRequiredSizeBytes = RequiredSize5;
+                        serialPortInfo.HasFriendlyName = hasFriendlyName;
+                        serialPortInfo.FriendlyName = friendlyName.ToString();
+                        serialPortInfo.FriendlyNameRequiredSizeBytes = friendlyNameRequiredSizeBytes;
 
                         #endregion
 
