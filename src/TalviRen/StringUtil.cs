@@ -307,9 +307,7 @@ namespace TalviRen {
 			s1 = Regex.Replace(s1, @"\d+", m => m.Value.PadLeft(maxNumberLength, '0')); 
 			s2 = Regex.Replace(s2, @"\d+", m => m.Value.PadLeft(maxNumberLength, '0'));
 			// Culture-sensitive comparison under the current culture.
-			var CompareResult = string.Compare(s1, s2);
-
-			return CompareResult;
+			return string.Compare(s1, s2);
 		}
 
 		public static string Pluralize(double value, string singularResult, string pluralResult)
