@@ -116,10 +116,8 @@ namespace TalviRen.Astro {
 			N *= ( System.Math.PI / 180.0 );
 
 			// Now the nutation in longitude and obliquity
-			double deltaLongDegs = -17.2327 * Sin( N ) - ( 1.2729 * Sin( 2.0 * L ) );
-			// Despite the names, both nutation terms are in arcseconds, as the arcsec notes on the
-			// delta terms further down show.
-			double deltaObliqDegs = 9.21 * Cos( N ) + ( 0.5522 * Cos( 2.0 * L ) );
+			double deltaLongArcsecs = -17.2327 * Sin( N ) - ( 1.2729 * Sin( 2.0 * L ) );
+			double deltaObliqArcsecs = 9.21 * Cos( N ) + ( 0.5522 * Cos( 2.0 * L ) );
 
 			// the mean obliquity
 			double epsilon = 23.452294 - 0.0130125 * T;
@@ -129,11 +127,11 @@ namespace TalviRen.Astro {
 			double DecRad = DecRadMean;
 
 			// Nutation
-			double deltaRA1 = ( Cos( epsilon ) + Sin( epsilon ) * Sin( RARad ) * Tan( DecRad ) ) * ( deltaLongDegs ); // arcsec
-			double deltaRA2 = -( Cos( RARad ) * Tan( DecRad ) * ( deltaObliqDegs ) );	// arcsec
+			double deltaRA1 = ( Cos( epsilon ) + Sin( epsilon ) * Sin( RARad ) * Tan( DecRad ) ) * ( deltaLongArcsecs ); // arcsec
+			double deltaRA2 = -( Cos( RARad ) * Tan( DecRad ) * ( deltaObliqArcsecs ) );	// arcsec
 
-			double deltaDec1 = ( Sin( epsilon ) * Cos( RARad ) * ( deltaLongDegs ) );	// arcsec
-			double deltaDec2 = ( Sin( RARad ) * ( deltaObliqDegs ) );	// arcsec
+			double deltaDec1 = ( Sin( epsilon ) * Cos( RARad ) * ( deltaLongArcsecs ) );	// arcsec
+			double deltaDec2 = ( Sin( RARad ) * ( deltaObliqArcsecs ) );	// arcsec
 
 			// Annual aberration
 			double deltaRA3 = -20.49 * ( Cos( RARad ) * Cos( @true ) * Cos( epsilon ) + Sin( RARad ) * Sin( @true ) ) / Cos( DecRad );	// arcsec
@@ -169,19 +167,19 @@ namespace TalviRen.Astro {
 			M *= ( System.Math.PI / 180.0 );
 
 			// Compute the correction
-			double L_O = ( 1.91946 - 0.004789 * T ) * Sin( M ) + 0.0201 * Sin( 2 * M );
-			L_O *= ( System.Math.PI / 180.0 );
+			double Lo = ( 1.91946 - 0.004789 * T ) * Sin( M ) + 0.0201 * Sin( 2 * M );
+			Lo *= ( System.Math.PI / 180.0 );
 
 			// The Sun's true longitude
-			double @true = L + L_O;
+			double @true = L + Lo;
 
 			// Compute the longitude of the moon's ascending node
 			double N = 259.1833 - 1934.142 * T;
 			N *= ( System.Math.PI / 180.0 );
 
 			// Now compute the nutation in longitude and obliquity
-			double deltaLongDegs = -17.2327 * Sin( N ) - ( 1.2729 * Sin( 2.0 * L ) );
-			double deltaObliqDegs = 9.21 * Cos( N ) + ( 0.5522 * Cos( 2.0 * L ) );
+			double deltaLongArcsecs = -17.2327 * Sin( N ) - ( 1.2729 * Sin( 2.0 * L ) );
+			double deltaObliqArcsecs = 9.21 * Cos( N ) + ( 0.5522 * Cos( 2.0 * L ) );
 
 			// the mean obliquity
 			double epsilon = 23.452294 - 0.0130125 * T;
@@ -192,11 +190,11 @@ namespace TalviRen.Astro {
 			double DecRad = DecRadApp;
 
 			// Nutation
-			double deltaRA1 = ( Cos( epsilon ) + Sin( epsilon ) * Sin( RARad ) * Tan( DecRad ) ) * ( deltaLongDegs ); // arcsec
-			double deltaRA2 = -( Cos( RARad ) * Tan( DecRad ) * ( deltaObliqDegs ) );	// arcsec
+			double deltaRA1 = ( Cos( epsilon ) + Sin( epsilon ) * Sin( RARad ) * Tan( DecRad ) ) * ( deltaLongArcsecs ); // arcsec
+			double deltaRA2 = -( Cos( RARad ) * Tan( DecRad ) * ( deltaObliqArcsecs ) );	// arcsec
 
-			double deltaDec1 = ( Sin( epsilon ) * Cos( RARad ) * ( deltaLongDegs ) );	// arcsec
-			double deltaDec2 = ( Sin( RARad ) * ( deltaObliqDegs ) );	// arcsec
+			double deltaDec1 = ( Sin( epsilon ) * Cos( RARad ) * ( deltaLongArcsecs ) );	// arcsec
+			double deltaDec2 = ( Sin( RARad ) * ( deltaObliqArcsecs ) );	// arcsec
 
 			// Annual aberration
 			double deltaRA3 = -20.49 * ( Cos( RARad ) * Cos( @true ) * Cos( epsilon ) + Sin( RARad ) * Sin( @true ) ) / Cos( DecRad );	// arcsec
@@ -234,9 +232,8 @@ namespace TalviRen.Astro {
 			out double RARad1, 
 			out double DecRad1 ) {
 	
-			// These repeat JulianEpoch inline for both dates.
-			double T0 = 2000.0 + ( JD0 - 2451545.0 ) / 365.25;	// convert JD's to Julian epoch
-			double T1 = 2000.0 + ( JD1 - 2451545.0 ) / 365.25;
+			double T0 = JulianEpoch( JD0 );	// convert JD's to Julian epoch
+			double T1 = JulianEpoch( JD1 );
 
 
 			// Compute the standard stuff used by Meeus
@@ -253,10 +250,10 @@ namespace TalviRen.Astro {
 			double theta = thetaA * t + ( -.42665 - .000217 * T ) * t * t;
 
 			// Convert all angles to radians
-			double degs_to_rads = 4.848136811095360E-06;
-			zeta *= degs_to_rads;
-			z *= degs_to_rads;
-			theta *= degs_to_rads;
+			double arcsecs_to_rads = 4.848136811095360E-06;
+			zeta *= arcsecs_to_rads;
+			z *= arcsecs_to_rads;
+			theta *= arcsecs_to_rads;
 
 			// Compute the rotation matrix
 			double dCos1 = System.Math.Cos(zeta);

@@ -89,8 +89,7 @@ namespace TalviRen.Astro {
 			Angle lmst = gmst + longitude;
 
 			// Put into the range (0,24) hours
-			Angle ret = lmst.RerangeHours( 0, 24 );
-			return ret;
+			return lmst.RerangeHours( 0, 24 );
 		}
 	}
 }

@@ -19,9 +19,7 @@ namespace TalviRen.Astro {
 			if ( cosHa >= 1.0 ) return Angle.FromHours( -1.0 );
 			if ( cosHa <= -1.0 ) return Angle.FromHours( 13.0 );
 
-			Angle ha = Angle.Acos( cosHa );
-
-			return ha;
+			return Angle.Acos( cosHa );
 		}
 	}
 }

@@ -110,7 +110,7 @@ namespace TalviRen.Astro
         {
             double raRads, decRads;
             ACT.FromJ2000ToJD(jd, Ra.Rads, Dec.Rads, out raRads, out decRads);
-            return new RaDec(Angle.FromRads(raRads), Angle.FromRads(decRads), 2000.0 + (jd - 2451545.0) / 365.25);
+            return new RaDec(Angle.FromRads(raRads), Angle.FromRads(decRads), ACT.JulianEpoch(jd));
         }
     }
 }

@@ -96,13 +96,11 @@ namespace TalviRen.Astro
 
             // RA difference is wrapped to -180..180 degrees so a crossing of 0h gives a small rate
             // instead of about 360 degrees; then degrees to arcseconds.
-            double raRateArcsecPerSec = MathUtil.Rerange(MathUtil.RadsToDegs(raRadTrue2 - raRadTrue), -180, 180)*60*60;
-            RaRateArcsecPerSec = raRateArcsecPerSec;
+            RaRateArcsecPerSec = MathUtil.Rerange(MathUtil.RadsToDegs(raRadTrue2 - raRadTrue), -180, 180)*60*60;
 
 
             // Declination cannot wrap, so no rerange is needed.
-            double decRateArcsecPerSec = MathUtil.RadsToDegs(decRadTrue2 - decRadTrue)*60*60;
-            DecRateArcsecPerSec = decRateArcsecPerSec;
+            DecRateArcsecPerSec = MathUtil.RadsToDegs(decRadTrue2 - decRadTrue)*60*60;
         }
 
         public tle_t Tle

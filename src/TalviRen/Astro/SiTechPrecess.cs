@@ -144,14 +144,14 @@ namespace TalviRen.Astro
 
         /// <summary>
         /// Mean anomaly of the sun, from TTop reference
-        /// 1996 Almanac, p. B18; the series below uses it as Lm.
+        /// 1996 Almanac, p. B18; the series below calls it Ms.
         /// </summary>
-        private static double[] PMMoon = new double[] { 357.5277233,  35999.05034,   -0.0001603,  -0.00000333 };
+        private static double[] PMSun = new double[] { 357.5277233,  35999.05034,   -0.0001603,  -0.00000333 };
 
         /// <summary>
-        /// Mean anomaly of the moon; the series below uses it as Ls.
+        /// Mean anomaly of the moon; the series below calls it Mm.
         /// </summary>
-        private static double[] PMSun = new double[] { 134.9629814,  477198.8673981, 0.0086972,  0.0000177778 };
+        private static double[] PMMoon = new double[] { 134.9629814,  477198.8673981, 0.0086972,  0.0000177778 };
 
         /// <summary>
         /// F = L - Omega; L = mean longitude of the moon
@@ -279,7 +279,7 @@ namespace TalviRen.Astro
         /// <summary>
         /// Wraps any angle into 0 to 2 pi, also for negative input.
         /// </summary>
-        private static double modpi2(double x)
+        private static double Mod2Pi(double x)
         {
             return (x - Math.Floor(x/(2*Math.PI))*Math.PI*2);
         }
@@ -294,124 +294,124 @@ namespace TalviRen.Astro
             // before use in the series.
             double t = EvalPoly(POm, 3, T);
             t = MathUtil.DegsToRads(t);
-            double Om = modpi2(t);
-            t = EvalPoly(PMMoon, 3, T);
-            t = MathUtil.DegsToRads(t);
-            double Lm = modpi2(t);
+            double Om = Mod2Pi(t);
             t = EvalPoly(PMSun, 3, T);
             t = MathUtil.DegsToRads(t);
-            double Ls = modpi2(t);
+            double Ms = Mod2Pi(t);
+            t = EvalPoly(PMMoon, 3, T);
+            t = MathUtil.DegsToRads(t);
+            double Mm = Mod2Pi(t);
             t = EvalPoly(PF, 3, T);
             t = MathUtil.DegsToRads(t);
-            double F = modpi2(t);
+            double F = Mod2Pi(t);
             t = EvalPoly(PD, 3, T);
             t = MathUtil.DegsToRads(t);
-            double D = modpi2(t);
+            double D = Mod2Pi(t);
 
             // Nutation in longitude, summed in arcseconds.
             c.HrAz =  (-0.01742*T - 17.1996)*Math.Sin(Om)
                       + (-1.3187 - 0.00016*T)*   Math.Sin(2*F  - 2*D     + 2*Om)
                       + (-0.2274 - 0.00002*T)*   Math.Sin(2*F            + 2*Om)
                       + (+0.2062 + 0.00002*T)*   Math.Sin(               + 2*Om)
-                      + (+0.1426 - 0.00034*T)*   Math.Sin(Lm)
-                      + (+0.0712 + 0.00001*T)*   Math.Sin(Ls)
-                      + (-0.0517 + 0.00012*T)*   Math.Sin(Lm     + 2*F  - 2*D     + 2*Om)
+                      + (+0.1426 - 0.00034*T)*   Math.Sin(Ms)
+                      + (+0.0712 + 0.00001*T)*   Math.Sin(Mm)
+                      + (-0.0517 + 0.00012*T)*   Math.Sin(Ms     + 2*F  - 2*D     + 2*Om)
                       + (-0.0386 - 0.00004*T)*   Math.Sin(2*F            + Om)
-                      - 0.0301*   Math.Sin(Ls     + 2*F            + 2*Om)
-                      + (+0.0217 - 0.00005*T)*   Math.Sin(-Lm    + 2*F  - 2*D     + 2*Om)
-                      - 0.0158*   Math.Sin(Ls            - 2*D)
+                      - 0.0301*   Math.Sin(Mm     + 2*F            + 2*Om)
+                      + (+0.0217 - 0.00005*T)*   Math.Sin(-Ms    + 2*F  - 2*D     + 2*Om)
+                      - 0.0158*   Math.Sin(Mm            - 2*D)
                       + (+0.0129 + 0.00001*T)*   Math.Sin(2*F  - 2*D     + Om)
-                      +0.0123*   Math.Sin(-Ls    + 2*F            + 2*Om)
+                      +0.0123*   Math.Sin(-Mm    + 2*F            + 2*Om)
                       +0.0063*   Math.Sin(2*D)
-                      + (+0.0063 + 0.00001*T)*   Math.Sin(Ls           + Om)
-                      -0.0059*   Math.Sin(-Ls    + 2*F    + 2*D     + 2*Om)
-                      + (-0.0058 - 0.00001*T)*   Math.Sin(-Ls          + Om)
-                      -0.0051*   Math.Sin(Ls     + 2*F            + Om)
-                      +0.0048*   Math.Sin(2*Ls   - 2*D)
-                      +0.0046*   Math.Sin(-2*Ls  + 2*F            + Om)
+                      + (+0.0063 + 0.00001*T)*   Math.Sin(Mm           + Om)
+                      -0.0059*   Math.Sin(-Mm    + 2*F    + 2*D     + 2*Om)
+                      + (-0.0058 - 0.00001*T)*   Math.Sin(-Mm          + Om)
+                      -0.0051*   Math.Sin(Mm     + 2*F            + Om)
+                      +0.0048*   Math.Sin(2*Mm   - 2*D)
+                      +0.0046*   Math.Sin(-2*Mm  + 2*F            + Om)
                       -0.0038*   Math.Sin(2*F    + 2*D     + 2*Om)
-                      -0.0031*   Math.Sin(2*Ls   + 2*F            + 2*Om)
-                      +0.0029*   Math.Sin(2*Ls)
-                      +0.0029*   Math.Sin(Ls     + 2*F    - 2*D     + 2*Om)
+                      -0.0031*   Math.Sin(2*Mm   + 2*F            + 2*Om)
+                      +0.0029*   Math.Sin(2*Mm)
+                      +0.0029*   Math.Sin(Mm     + 2*F    - 2*D     + 2*Om)
                       +0.0026*   Math.Sin(2*F)
                       -0.0022*   Math.Sin(2*F    - 2*D)
-                      +0.0021*   Math.Sin(-Ls    + 2*F            + Om)
-                      + (+0.0017 - 0.00001*T)*   Math.Sin(2*Lm)
-                      +0.0016*   Math.Sin(-Ls    + 2*D    + Om)
-                      + (-0.0016 + 0.00001*T)*   Math.Sin(2*Lm   + 2*F  - 2*D     + 2*Om)
-                      -0.0015*   Math.Sin(Lm     + Om)
-                      -0.0013*   Math.Sin(Ls     - 2*D    + Om)
-                      -0.0012*   Math.Sin(-Lm    + Om)
-                      +0.0011*   Math.Sin(2*Ls   - 2*F)
-                      -0.0010*   Math.Sin(-Ls    + 2*F    + 2*D     + Om)
-                      -0.0008*   Math.Sin(Ls     + 2*F    + 2*D     + 2*Om)
-                      +0.0007*   Math.Sin(Lm     + 2*F            + 2*Om)
-                      -0.0007*   Math.Sin(Ls     + Lm     - 2*D)
-                      -0.0007*   Math.Sin(-Lm    + 2*F            + 2*Om)
+                      +0.0021*   Math.Sin(-Mm    + 2*F            + Om)
+                      + (+0.0017 - 0.00001*T)*   Math.Sin(2*Ms)
+                      +0.0016*   Math.Sin(-Mm    + 2*D    + Om)
+                      + (-0.0016 + 0.00001*T)*   Math.Sin(2*Ms   + 2*F  - 2*D     + 2*Om)
+                      -0.0015*   Math.Sin(Ms     + Om)
+                      -0.0013*   Math.Sin(Mm     - 2*D    + Om)
+                      -0.0012*   Math.Sin(-Ms    + Om)
+                      +0.0011*   Math.Sin(2*Mm   - 2*F)
+                      -0.0010*   Math.Sin(-Mm    + 2*F    + 2*D     + Om)
+                      -0.0008*   Math.Sin(Mm     + 2*F    + 2*D     + 2*Om)
+                      +0.0007*   Math.Sin(Ms     + 2*F            + 2*Om)
+                      -0.0007*   Math.Sin(Mm     + Ms     - 2*D)
+                      -0.0007*   Math.Sin(-Ms    + 2*F            + 2*Om)
                       -0.0007*   Math.Sin(2*F    + 2*D            + Om)
-                      +0.0006*   Math.Sin(Ls     + 2*D)
-                      +0.0006*   Math.Sin(2*Ls   + 2*F    - 2*D     + 2*Om)
-                      +0.0006*   Math.Sin(Ls     + 2*F    - 2*D     + Om)
-                      -0.0006*   Math.Sin(-2*Ls  + 2*D    + Om)
+                      +0.0006*   Math.Sin(Mm     + 2*D)
+                      +0.0006*   Math.Sin(2*Mm   + 2*F    - 2*D     + 2*Om)
+                      +0.0006*   Math.Sin(Mm     + 2*F    - 2*D     + Om)
+                      -0.0006*   Math.Sin(-2*Mm  + 2*D    + Om)
                       -0.0006*   Math.Sin(2*D    + Om)
-                      +0.0005*   Math.Sin(Ls     - Lm)
-                      -0.0005*   Math.Sin(-Lm    + 2*F    - 2*D     + Om)
+                      +0.0005*   Math.Sin(Mm     - Ms)
+                      -0.0005*   Math.Sin(-Ms    + 2*F    - 2*D     + Om)
                       -0.0005*   Math.Sin(-2*D   + Om)
-                      -0.0005*   Math.Sin(2*Ls   + 2*F    + Om)
-                      -0.0003*   Math.Sin(-2*Ls  + 2*F    + 2*Om)
-                      +0.0004*   Math.Sin(2*Ls   - 2*D    + Om)
-                      +0.0004*   Math.Sin(Lm     + 2*F    - 2*D     + Om)
-                      -0.0003*   Math.Sin(Ls     - Lm     + 2*F     + 2*Om)
-                      -0.0003*   Math.Sin(-Ls    - Lm     + 2*F     + 2*D     + 2*Om)
-                      -0.0003*   Math.Sin(3*Ls   + 2*F    + 2*Om)
-                      -0.0003*   Math.Sin(-Lm    + 2*F    + 2*D     + 2*Om)
-                      -0.0003*   Math.Sin(Ls     - Lm     - D)
-                      -0.0004*   Math.Sin(Ls     - D)
-                      -0.0004*   Math.Sin(Lm     - 2*D)
-                      +0.0004*   Math.Sin(Ls     - 2*F)
+                      -0.0005*   Math.Sin(2*Mm   + 2*F    + Om)
+                      -0.0003*   Math.Sin(-2*Mm  + 2*F    + 2*Om)
+                      +0.0004*   Math.Sin(2*Mm   - 2*D    + Om)
+                      +0.0004*   Math.Sin(Ms     + 2*F    - 2*D     + Om)
+                      -0.0003*   Math.Sin(Mm     - Ms     + 2*F     + 2*Om)
+                      -0.0003*   Math.Sin(-Mm    - Ms     + 2*F     + 2*D     + 2*Om)
+                      -0.0003*   Math.Sin(3*Mm   + 2*F    + 2*Om)
+                      -0.0003*   Math.Sin(-Ms    + 2*F    + 2*D     + 2*Om)
+                      -0.0003*   Math.Sin(Mm     - Ms     - D)
+                      -0.0004*   Math.Sin(Mm     - D)
+                      -0.0004*   Math.Sin(Ms     - 2*D)
+                      +0.0004*   Math.Sin(Mm     - 2*F)
                       -0.0004*   Math.Sin(D)
-                      -0.0003*   Math.Sin(Ls     + Lm)
-                      +0.0003*   Math.Sin(Ls     + 2*F);
+                      -0.0003*   Math.Sin(Mm     + Ms)
+                      +0.0003*   Math.Sin(Mm     + 2*F);
 
             // Nutation in obliquity, summed in arcseconds.
             c.DecAlt =  (+0.00089*T + 9.2025)*    Math.Cos(Om)
                         + (+0.5736 - 0.00031*T)*    Math.Cos(2*F   - 2*D    + 2*Om)
                         + (+0.0977 - 0.00005*T)*    Math.Cos(2*F           + 2*Om)
                         + (-0.0895 + 0.00005*T)*    Math.Cos(              + 2*Om)
-                        + (+0.0054 - 0.00001*T)*    Math.Cos(Lm)
-                        -0.0007*    Math.Cos(Ls)
-                        + (+0.0224 - 0.00006*T)*    Math.Cos(Lm    + 2*F   - 2*D    + 2*Om)
+                        + (+0.0054 - 0.00001*T)*    Math.Cos(Ms)
+                        -0.0007*    Math.Cos(Mm)
+                        + (+0.0224 - 0.00006*T)*    Math.Cos(Ms    + 2*F   - 2*D    + 2*Om)
                         +0.0200*    Math.Cos(2*F           + Om)
-                        + (+0.0129 - 0.00001*T)*    Math.Cos(Ls    + 2*F           + 2*Om)
-                        + (-0.0095 + 0.00003*T)*    Math.Cos(-Lm   + 2*F   - 2*D    + 2*Om)
+                        + (+0.0129 - 0.00001*T)*    Math.Cos(Mm    + 2*F           + 2*Om)
+                        + (-0.0095 + 0.00003*T)*    Math.Cos(-Ms   + 2*F   - 2*D    + 2*Om)
                         -0.0070*    Math.Cos(2*F   - 2*D    + Om)
-                        -0.0053*    Math.Cos(-Ls   + 2*F           + 2*Om)
-                        -0.0033*    Math.Cos(Ls            + Om)
-                        +0.0026*    Math.Cos(-Ls   + 2*F   + 2*D    + 2*Om)
-                        +0.0032*    Math.Cos(-Ls           + Om)
-                        +0.0027*    Math.Cos(Ls    + 2*F           + Om)
-                        -0.0024*    Math.Cos(-2*Ls + 2*F           + Om)
+                        -0.0053*    Math.Cos(-Mm   + 2*F           + 2*Om)
+                        -0.0033*    Math.Cos(Mm            + Om)
+                        +0.0026*    Math.Cos(-Mm   + 2*F   + 2*D    + 2*Om)
+                        +0.0032*    Math.Cos(-Mm           + Om)
+                        +0.0027*    Math.Cos(Mm    + 2*F           + Om)
+                        -0.0024*    Math.Cos(-2*Mm + 2*F           + Om)
                         +0.0016*    Math.Cos(2*F   + 2*D    + 2*Om)
-                        +0.0013*    Math.Cos(2*Ls  + 2*F           + 2*Om)
-                        -0.0012*    Math.Cos(Ls    + 2*F   - 2*D    + 2*Om)
-                        -0.0010*    Math.Cos(-Ls   + 2*F   + Om)
-                        -0.0008*    Math.Cos(-Ls   + 2*D   + Om)
-                        +0.0007*    Math.Cos(2*Lm  + 2*F   - 2*D    + 2*Om)
-                        +0.0009*    Math.Cos(Lm            + Om)
-                        +0.0007*    Math.Cos(Ls    - 2*D   + Om)
-                        +0.0006*    Math.Cos(-Lm           + Om)
-                        +0.0005*    Math.Cos(-Ls   + 2*F   + 2*D    + Om)
-                        +0.0003*    Math.Cos(Ls    + 2*F   + 2*D    + 2*Om)
-                        -0.0003*    Math.Cos(Lm    + 2*F           + 2*Om)
-                        +0.0003*    Math.Cos(-Lm   + 2*F           + 2*Om)
+                        +0.0013*    Math.Cos(2*Mm  + 2*F           + 2*Om)
+                        -0.0012*    Math.Cos(Mm    + 2*F   - 2*D    + 2*Om)
+                        -0.0010*    Math.Cos(-Mm   + 2*F   + Om)
+                        -0.0008*    Math.Cos(-Mm   + 2*D   + Om)
+                        +0.0007*    Math.Cos(2*Ms  + 2*F   - 2*D    + 2*Om)
+                        +0.0009*    Math.Cos(Ms            + Om)
+                        +0.0007*    Math.Cos(Mm    - 2*D   + Om)
+                        +0.0006*    Math.Cos(-Ms           + Om)
+                        +0.0005*    Math.Cos(-Mm   + 2*F   + 2*D    + Om)
+                        +0.0003*    Math.Cos(Mm    + 2*F   + 2*D    + 2*Om)
+                        -0.0003*    Math.Cos(Ms    + 2*F           + 2*Om)
+                        +0.0003*    Math.Cos(-Ms   + 2*F           + 2*Om)
                         +0.0003*    Math.Cos(2*F   + 2*D    + Om)
-                        -0.0003*    Math.Cos(2*Ls  + 2*F   - 2*D    + 2*Om)
-                        -0.0003*    Math.Cos(Ls    + 2*F   - 2*D    + Om)
-                        +0.0003*    Math.Cos(-2*Ls + 2*D   + Om)
+                        -0.0003*    Math.Cos(2*Mm  + 2*F   - 2*D    + 2*Om)
+                        -0.0003*    Math.Cos(Mm    + 2*F   - 2*D    + Om)
+                        +0.0003*    Math.Cos(-2*Mm + 2*D   + Om)
                         +0.0003*    Math.Cos(2*D   + Om)
-                        +0.0003*    Math.Cos(-Lm   + 2*F   - 2*D   + Om)
+                        +0.0003*    Math.Cos(-Ms   + 2*F   - 2*D   + Om)
                         +0.0003*    Math.Cos(-2*D  + Om)
-                        +0.0003*    Math.Cos(2*Ls  + 2*F   + Om);
+                        +0.0003*    Math.Cos(2*Mm  + 2*F   + Om);
 
             // convert to radian equivalents of seconds/arc
             c.HrAz = MathUtil.ArcsecToRads(c.HrAz);
