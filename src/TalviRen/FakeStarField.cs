@@ -50,8 +50,8 @@ namespace TalviRen
             // Static setting, so it affects every UCAC4 user in the process.
             UCAC4.UCAC4Dir = CatalogDir;
 
-            // Despite its name, this is pixels per radian, e.g. 1 arcsec/pixel gives about 206265.
-            var radsPerPixel = 1.0 / MathUtil.ArcsecToRads(ArcsecPerPixel);
+            // Pixels per radian, e.g. 1 arcsec/pixel gives about 206265.
+            var pixelsPerRad = 1.0 / MathUtil.ArcsecToRads(ArcsecPerPixel);
 
             var fakeStars = new List<FakeStar>();
             var projection = new Projection(false);
@@ -143,8 +143,8 @@ namespace TalviRen
                 var fakeStar = new FakeStar();
 
                 // Convert from radians relative to the field center to pixel coordinates
-                fakeStar.X = (screenX * radsPerPixel) + (XPixels / 2);
-                fakeStar.Y = (screenY * radsPerPixel) + (YPixels / 2);
+                fakeStar.X = (screenX * pixelsPerRad) + (XPixels / 2);
+                fakeStar.Y = (screenY * pixelsPerRad) + (YPixels / 2);
                 fakeStar.Mag = star.Mag;
                 fakeStars.Add(fakeStar);
             }

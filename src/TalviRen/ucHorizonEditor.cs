@@ -318,7 +318,7 @@ namespace TalviRen
                 startAltDegs = startAltDegs.Clamp(0, 90);
                 endAltDegs = endAltDegs.Clamp(0, 90);
 
-                double dazdegs = endAzDegs - startAzDegs;
+                double dAzDegs = endAzDegs - startAzDegs;
 
                 double dAltDegs = endAltDegs - startAltDegs;
 
@@ -335,7 +335,7 @@ namespace TalviRen
                 for (double azDegs = startAzDegs; azDegs < endAzDegs; azDegs++)
                 {
                     // linear like Stellarium
-                    double fraction = (azDegs - startAzDegs) / dazdegs;
+                    double fraction = (azDegs - startAzDegs) / dAzDegs;
                     double altDegs = startAltDegs + fraction * dAltDegs;
 
                     // reflect into main range
