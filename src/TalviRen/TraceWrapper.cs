@@ -41,15 +41,14 @@ namespace TalviRen
         private void Log(string msg, params object[] args)
         {
             TimeSpan ts = _runningTime.Elapsed;
-            string prepend = ts.TotalSeconds + ": ";
-            Trace.WriteLine(prepend + string.Format(msg, args));
+            string prefix = ts.TotalSeconds + ": ";
+            Trace.WriteLine(prefix + string.Format(msg, args));
         }
 
         public override IMessage Invoke(IMessage msg)
         {
             IMethodCallMessage methodCall = msg as IMethodCallMessage;
             MethodInfo methodInfo = methodCall.MethodBase as MethodInfo;
-            ParameterInfo[] paramInfos = methodInfo.GetParameters();
 
             Log("Thread {0} calling {1} {2}", Thread.CurrentThread.ManagedThreadId, methodCall.MethodName, StringUtil.ArrayToString(methodCall.Args));
 
