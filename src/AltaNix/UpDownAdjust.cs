@@ -149,7 +149,7 @@ namespace AltaNix
 		}
 
 		/// <summary>
-		/// Set interception keys on a numeric updown so that it catches the arrow keys, and implemnet textbox-based ones
+		/// Set interception keys on a numeric updown so that it catches the arrow keys, and implement textbox-based ones
 		/// </summary>
 		public static void EnableUpDownNumberAdjustment(NumericUpDown num)
 		{

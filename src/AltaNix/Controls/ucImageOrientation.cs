@@ -37,7 +37,7 @@ namespace AltaNix.Controls
 		bool _eastIsCwFromNorth = false;
 
 		/// <summary>
-		/// If false, east is roated CCW 90 degs from north; if true, CW 90 degs from north.
+		/// If false, east is rotated CCW 90 degs from north; if true, CW 90 degs from north.
 		/// </summary>
 		public bool EastIsCwFromNorth
 		{

@@ -72,7 +72,7 @@ namespace AltaNix.Drawing
             // Center for arrow directions
             g.TranslateTransform(width, height);
 
-            // Rotate everything west/ccw by the rotation angle so north is in the given rotaiton from the east
+            // Rotate everything west/ccw by the rotation angle so north is in the given rotation from the east
             g.RotateTransform(-(float)NorthRotationCcwDegs);
 
             // Draw arrows
