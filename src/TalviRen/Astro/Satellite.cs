@@ -120,7 +120,7 @@ namespace TalviRen.Astro
         {
             // http://www.celestrak.com/columns/v02n12/
             // P = distance between the Earth and Satellite
-            // S = distance between the Earth and Sum
+            // S = distance between the Earth and Sun
 
             Vector3 earth = new Vector3(0, 0, 0);
             // Vector from Sun to satellite.
